@@ -1,0 +1,9 @@
+namespace Obdatec
+{
+    /// <summary>
+    /// Empty class.
+    /// </summary>
+    public class AssemblyCreate
+    {
+    }
+}

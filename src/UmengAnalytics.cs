@@ -1,0 +1,72 @@
+using System;
+using UnityEngine;
+using Obdatec;
+
+/// <summary>
+/// Sends level start, status and duration events through TjManager; the first instance is kept
+/// across scene loads.
+/// </summary>
+public class UmengAnalytics: MonoBehaviour
+{
+    /// <summary>
+    /// These start as local time but are later set from UtcNow, so a duration read before
+    /// LevelEnter mixes the two clocks.
+    /// </summary>
+    DateTime dt1 = DateTime.Now;
+    DateTime dt2 = DateTime.Now;
+    public static UmengAnalytics instance;
+
+    void Awake()
+    {
+        if(instance == null)
+        {
+            instance = this;
+        }
+        DontDestroyOnLoad(gameObject);
+    }
+
+    /// <summary>
+    /// Milliseconds since the last LevelEnter, e.g. a level entered at 10:00:00.000 and ended at
+    /// 10:00:42.500 gives 42500.
+    /// </summary>
+    public double TimeOff()
+    {
+        dt2 = DateTime.UtcNow;
+        return (dt2 - dt1).TotalMilliseconds;
+    }
+
+    /**
+     * 关卡开始
+     */
+    public void LevelEnter(int level)
+    {
+        // The + binds before ??, so the ?? never applies and the label is always the level text.
+        TjManager.Instance.TJCustomEvent("L_"+level, "关卡"+level ?? "");
+        TjManager.Instance.StartLevel("L_"+level);
+        // Status "0" and duration "0" are sent at level start; status "1" later closes the
+        // duration.
+        LevelStatus("0");
+        LevelDurationInit("0");
+        dt1 = DateTime.UtcNow;
+    }
+
+    public void LevelStatus(string status)
+    {
+        TjManager.Instance.TJCustomEvent("um_ plus_game_level_game_status", status ?? "");
+        // Only status "1" sends the measured duration; any other value just logs the status.
+        if(status == "1")
+        {
+            LevelDurationEnd();
+        }
+    }
+
+    public void LevelDurationInit(string time)
+    {
+        TjManager.Instance.TJCustomEvent("um_ plus_game_level_game_duration", time ?? "");
+    }
+
+    public void LevelDurationEnd()
+    {
+        TjManager.Instance.TJCustomEvent("um_ plus_game_level_game_duration", TimeOff().ToString());
+    }
+}
