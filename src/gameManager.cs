@@ -106,7 +106,7 @@ public class gameManager : MonoBehaviour
         isChinese = true;
         loadData();
         dispenerScript.init();
-        advert.instance.gameManagerScript = this;
+        vallavia.instance.gameManagerScript = this;
         vallavia.instance.gameManagerScript = this;
         // While pouring during a game, playPourHaptic gives a light tap every 0.1 s.
         InvokeRepeating("playPourHaptic", 0.1f, 0.1f);
@@ -193,7 +193,7 @@ public class gameManager : MonoBehaviour
         // On the first run, haptics are on and only cone 0 is unlocked.
         if (!ES2.Exists("firstTime"))
         {
-            advert.instance.firstSession = true;
+            vallavia.instance.firstSession = true;
             ES2.Save("done", "firstTime");
             ES2.Save("on", "haptic");
             List<int> conesList = new List<int>();
@@ -241,12 +241,15 @@ public class gameManager : MonoBehaviour
         }
         if (!ES2.Exists("ratingGiven"))
         {
-            // Sessions are counted only until a rating is given. On the fifth session the key is
-            // removed, so the next session counts from 1 again.
+            // Sessions are counted only until a rating is given. On the fifth session the rating
+            // panel is shown and the key is removed, so the next session counts from 1 again.
             int sessionCount = ES2.Exists("sessionCount") ? ES2.Load<int>("sessionCount") : 0;
             sessionCount += 1;
             if (sessionCount >= 5)
+            {
                 ES2.Delete("sessionCount");
+                ratingPanel.SetActive(true);
+            }
             else
                 ES2.Save(sessionCount, "sessionCount");
         }
@@ -544,7 +547,7 @@ public class gameManager : MonoBehaviour
     public void restartGame()
     {
         ADManager.Instance.OpenAd("restart_game",null);
-        advert.instance.showInterstitial();
+        vallavia.instance.showInterstitial();
         iOSHapticController.instance.TriggerImpactMedium();
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
@@ -556,7 +559,7 @@ public class gameManager : MonoBehaviour
     public void goToNxtLvl()
     {  
         ADManager.Instance.OpenAd("level_win",null);
-        advert.instance.showInterstitial();
+        vallavia.instance.showInterstitial();
         StartCoroutine(levelFinishAnimation());
     }
     IEnumerator levelFinishAnimation()
@@ -818,6 +821,8 @@ public class gameManager : MonoBehaviour
             if (ES2.Exists("galleryData_" + i))
             {
                 Image _galleryItemImg = Instantiate(galleryItemPrefab, galleryItemContainer.position, Quaternion.identity, galleryItemContainer).GetChild(1).GetComponent<Image>();
+                int _slot = i;
+                _galleryItemImg.transform.parent.GetComponent<Button>().onClick.AddListener(() => StartCoroutine(showGalleryItem(_slot)));
                 Texture2D _loadedTxr = ES2.LoadImage("galleryImg_" + i + ".png");
                 // The rect assumes saved images are 1024 by 1024, as TakeScreenShot writes them.
                 _galleryItemImg.sprite = Sprite.Create(_loadedTxr, new Rect(0, 0, 1024, 1024), new Vector2(0f, 0f));

@@ -34,6 +34,10 @@ public class vallavia : MonoBehaviour
 
         //Sets this to not be destroyed when reloading scene
         DontDestroyOnLoad(gameObject);
+        ADManager.Instance.init();
+        XyxManager.Instance.init();
+        PayManager.Instance.init();
+        TjManager.Instance.init();
     }
 
     public void showInterstitial() {

@@ -16,7 +16,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = new ADAndroid();
+                mInterface = Application.platform == RuntimePlatform.Android ? new ADAndroid() : (ADBase)new ADPc();
             }
         }
 

@@ -6,7 +6,7 @@ using Obdatec.Extend;
 namespace Obdatec
 {
     /// <summary>
-    /// Facade for native platform services; init binds the Android implementation once, and every
+    /// Facade for native platform services; init binds the Android or desktop implementation once, and every
     /// call goes through it.
     /// </summary>
     public class CoreManager : MonoSingleton<CoreManager, CoreBase>
@@ -18,7 +18,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = new CoreAndroid();
+                mInterface = Application.platform == RuntimePlatform.Android ? new CoreAndroid() : (CoreBase)new CorePc();
             }
         }
         /// <summary>
