@@ -115,6 +115,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
         internal IEnumerable<Component> Components { get { return components.ToList(); } }
 
         public static GameObject Find(string name)
