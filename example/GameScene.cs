@@ -291,7 +291,7 @@ public static class GameScene
         shopScript.tierNames = new[] { "COMMON", "RARE", "EPIC", "LEGENDARY" };
         shopScript.tierNamesChinese = new[] { "普通", "稀有", "史诗", "传说" };
         shopScript.costBtn = Btn("costBtn", shop, shopScript.unlockCone);
-        shopScript.costLabel = Label("costLabel", shopScript.costBtn.transform);
+        shopScript.costLabel = Label("shopCostLabel", shopScript.costBtn.transform);
         shopScript.unlockFx = Add<Image>("unlockFx", shop);
         shopScript.unlockConfettiFx = Fx("unlockConfettiFx", 1, shop).transform;
         shopScript.scrollScript = Add<ScrollSnapRect>("scrollView", shop);

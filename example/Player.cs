@@ -75,7 +75,7 @@ public static class Player
     public static string Screen()
     {
         var shown = Engine.Objects.Where(o => o.activeInHierarchy).ToList();
-        string panels = string.Join(", ", shown.Where(o => o.name.EndsWith("Panel")).Select(o => o.name));
+        string panels = string.Join(", ", shown.Where(o => o.name.Replace("(Clone)", "").EndsWith("Panel")).Select(o => o.name));
         string labels = string.Join(" | ", shown.Select(o => o.GetComponent<TextMeshProUGUI>()).Where(t => t != null && t.text != "").Select(t => t.gameObject.name + "=" + t.text));
         return "  panels: " + panels + "\n  labels: " + labels;
     }

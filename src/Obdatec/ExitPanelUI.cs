@@ -13,7 +13,7 @@ namespace Wb.Extend
         public static bool isExistExit;
         public static bool isExistExitPanel;
 
-        void Start()
+        void Awake()
         {
             transform.Find("exitBtn").GetComponent<Button>().onClick.AddListener(exitGame);
             transform.Find("cancelBtn").GetComponent<Button>().onClick.AddListener(cancel);
