@@ -1,7 +1,7 @@
 // Stand-in for Unity's UI, events, video, networking and scene management, with only what the game
 // calls: Image, RawImage, Button, UnityEvent, VideoPlayer, WWW, UnityWebRequest, SceneManager.
-// Written for this project; not Unity's code. Downloads read local paths and file:// URLs; other URLs
-// go through HttpClient.
+// Written for this project; not Unity's code. Downloads read local paths and file:// URLs at once;
+// other URLs go through HttpClient.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -105,15 +105,16 @@ namespace UnityEngine.Networking
                 {
                     if (r.IsFaulted) error = r.Exception.InnerException.Message;
                     else downloadHandler.text = System.Text.Encoding.UTF8.GetString(r.Result);
-                })
+                }, TaskContinuationOptions.ExecuteSynchronously)
             };
         }
 
         internal static Task<byte[]> Fetch(string url)
         {
             if (url.StartsWith("http://") || url.StartsWith("https://")) return http.GetByteArrayAsync(url);
-            string path = url.StartsWith("file://") ? new Uri(url).LocalPath : url;
-            return Task.Run(() => File.ReadAllBytes(path));
+            string path = url.StartsWith("file://") ? "/" + url.Substring(7).TrimStart('/') : url;
+            try { return Task.FromResult(File.ReadAllBytes(path)); }
+            catch (Exception e) { return Task.FromException<byte[]>(e); }
         }
     }
 }
