@@ -87,7 +87,7 @@ public class GameTests
     {
         Play.Start();
         Play.PourLevel();
-        Assert.True(Play.Find("levelCompletedFx").activeSelf || Play.Shown("mysteryPanel"));
+        Assert.Contains("success", HapticFeedback.given);
         Assert.True(Play.Shown("mysteryPanel"));
         Assert.Equal("20%", Play.Text("mysteryBoxProgressLabel"));
         Assert.Equal(1, ES2.Load<int>("mysterBoxCount"));
@@ -318,7 +318,7 @@ public class GameTests
     public void Analytics_LevelEnterStatusAndDurationReachTheActivity()
     {
         Play.Start(RuntimePlatform.Android);
-        Assert.Equal(new object[] { "L_1", "关卡1" }, Play.ArgsOf("TJCustomEvent").Length == 2 ? AndroidJavaObject.calls.First(c => c.method == "TJCustomEvent").args : null);
+        Assert.Equal(new object[] { "L_1", "关卡1" }, AndroidJavaObject.calls.First(c => c.method == "TJCustomEvent").args);
         Assert.Equal(new object[] { "L_1" }, Play.ArgsOf("startLevel"));
         Play.PourLevel();
         Play.Do("showMatchPanel", "click collectBtn", "wait 5");
