@@ -1,5 +1,5 @@
 // Does Unity's part for the game: loads scene 0, then reads input lines until their end and prints what
-// the screen shows after each. Save data goes to ./save, or to the folder in ICECREAM_SAVE_DIR.
+// the screen shows after each, until the game quits. Save data goes to ./save, or to the folder in ICECREAM_SAVE_DIR.
 using System;
 using System.IO;
 using UnityEngine;
@@ -16,7 +16,7 @@ public static class Program
         Engine.Frame();
         Console.WriteLine(Player.Screen());
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while (!Application.quit && (line = Console.ReadLine()) != null)
         {
             if (line.Trim().Length == 0)
                 continue;

@@ -106,7 +106,7 @@ public class GameTests
         gameManager gm = Play.Start();
         Play.PourLevel();
         Play.Do("click mysteryNextBtn", "wait 2.5", "click collectBtn", "wait 1");
-        Transform customer = gm.customers.Cast<Transform>().First(c => c.gameObject.activeSelf);
+        Transform customer = Enumerable.Range(0, 3).Select(gm.customers.GetChild).First(c => c.gameObject.activeSelf);
         Assert.True(customer.GetComponent<Animator>().GetBool("pickup"));
         Play.Do("pickup");
         Transform hand = customer.Find("hand");

@@ -18,7 +18,7 @@ namespace UnityEngine
         public static int frameCount;
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {
@@ -27,7 +27,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return Engine.pressed.Contains(button); }
     }
 
-    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, OSXPlayer, LinuxPlayer, Android, IPhonePlayer }
+    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, LinuxPlayer, Android }
 
     public static class Application
     {
@@ -40,7 +40,14 @@ namespace UnityEngine
         public static bool quit;
 
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("[Application] OpenURL " + url); }
-        public static void Quit() { quit = true; Debug.Log("[Application] Quit"); }
+        public static void Quit()
+        {
+            quit = true;
+            Debug.Log("[Application] Quit");
+            foreach (GameObject go in Engine.Objects)
+                foreach (Component c in go.Components)
+                    if (c is MonoBehaviour) Engine.Send(c, "OnApplicationQuit");
+        }
     }
 
     public static class Screen
@@ -125,9 +132,8 @@ namespace UnityEngine
     {
         public float fieldOfView = 60;
         public RenderTexture targetTexture;
-        public int renders;
         public static Camera main { get { return GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>(); } }
-        public void Render() { renders++; }
+        public void Render() { }
     }
 
     public class Texture : Object
