@@ -107,7 +107,6 @@ public class gameManager : MonoBehaviour
         loadData();
         dispenerScript.init();
         vallavia.instance.gameManagerScript = this;
-        vallavia.instance.gameManagerScript = this;
         // While pouring during a game, playPourHaptic gives a light tap every 0.1 s.
         InvokeRepeating("playPourHaptic", 0.1f, 0.1f);
     }

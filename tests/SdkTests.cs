@@ -146,7 +146,7 @@ public class SdkTests
     }
 
     [Fact]
-    public void PushItem_ShowsAnEntryFromCacheOrDownloadReportsItAndRotatesOnClick()
+    public void PushItem_ShowsAnEntryReportsItRotatesOnClickAndGivesItBackOnDestroy()
     {
         Play.Fresh(RuntimePlatform.Android);
         string image = Path.Combine(Application.persistentDataPath, "tile.png");
@@ -168,9 +168,9 @@ public class SdkTests
         Assert.Equal(new object[] { 0, "adlist" }, Play.ArgsOf("pushToEnablePushData"));
         Assert.Equal(new object[] { "show/1", image }, Play.ArgsOf("exposure"));
 
-        Play.Do("click pushItem");
-        Assert.False(tile.activeSelf);
+        Play.Load();
         Assert.Equal(new object[] { 1, "adlist" }, Play.ArgsOf("pushToEnablePushData"));
+        Assert.False(Play.Find("pushItem").activeSelf);
     }
 
     static byte[] ES2Image(int width, int height)
