@@ -41,7 +41,8 @@ public static class Player
                 }
                 break;
             default:
-                Call(words[0], args);
+                try { Call(words[0], args); }
+                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
                 break;
         }
         Engine.Frame();

@@ -285,7 +285,7 @@ namespace UnityEngine
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
             object r = Answer(methodName, args);
-            return r == null ? default : (ReturnType)Convert.ChangeType(r, typeof(ReturnType));
+            return r == null ? default : r is ReturnType t ? t : (ReturnType)Convert.ChangeType(r, typeof(ReturnType));
         }
 
         object Answer(string methodName, object[] args)
