@@ -133,13 +133,14 @@ namespace DG.Tweening
         {
             foreach (Tween t in tweens.ToList())
             {
-                if (!t.killed && !(t.target is UnityEngine.Object o && !o))
+                bool targetGone = t.target is UnityEngine.Object o && !o;
+                if (!t.killed && !targetGone)
                 {
                     t.elapsed += dt;
                     try { t.Goto(t.elapsed); }
                     catch (Exception ex) { Debug.LogException(ex); t.killed = true; }
                 }
-                if (t.killed || t.complete || (t.target is UnityEngine.Object d && !d)) tweens.Remove(t);
+                if (t.killed || t.complete || targetGone) tweens.Remove(t);
             }
         }
     }

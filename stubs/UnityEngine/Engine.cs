@@ -12,6 +12,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
+        /// <summary>The live objects; Asset and DestroyNow take objects out of it.</summary>
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -27,13 +28,13 @@ namespace UnityEngine
         public static void RegisterScene(int buildIndex, Action builder) { scenes[buildIndex] = builder; }
 
         /// <summary>The live objects of the scene and those kept across loads.</summary>
-        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed).ToList(); } }
+        public static IEnumerable<GameObject> Objects { get { return objects.ToList(); } }
 
         /// <summary>Takes an object built by the host out of the scene, as a prefab or other asset.</summary>
         public static T Asset<T>(T obj) where T : Object
         {
             GameObject go = obj as GameObject ?? ((Component)(Object)obj).gameObject;
-            foreach (Transform t in go.transform.Walk()) { objects.Remove(t.gameObject); t.gameObject.asset = true; t.gameObject.live = false; }
+            foreach (Transform t in go.transform.Walk()) { objects.Remove(t.gameObject); t.gameObject.live = false; }
             return obj;
         }
 
@@ -68,14 +69,11 @@ namespace UnityEngine
             foreach (MonoBehaviour b in live)
                 if (b.started && Runs(b)) Send(b, "Update");
             foreach (Invocation inv in invokes.ToList())
-            {
                 while (invokes.Contains(inv) && inv.at <= Time.time && Runs(inv.owner))
                 {
                     if (inv.repeat < 0) invokes.Remove(inv); else inv.at += Math.Max(inv.repeat, 0.0001f);
                     Send(inv.owner, inv.method);
                 }
-                if (!inv.owner) invokes.Remove(inv);
-            }
             foreach (Coroutine c in coroutines.ToList())
                 if (!(c.waiting is WaitForEndOfFrame) && c.frame != Time.frameCount) Step(c);
             DG.Tweening.DOTween.Step(Time.deltaTime);

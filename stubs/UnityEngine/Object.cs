@@ -67,18 +67,15 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool keep, asset, live;
+        internal bool keep, live;
         bool active = true;
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; }
         public GameObject gameObject { get { return this; } }
 
-        public GameObject(string name = "GameObject", params Type[] components)
+        public GameObject(string name = "GameObject", params Type[] components) : this(name, true)
         {
-            this.name = name;
-            transform = new Transform { gameObject = this, name = name };
-            this.components.Add(transform);
             foreach (Type t in components) AddComponent(t);
             Engine.Register(this);
         }
@@ -120,12 +117,12 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && !g.destroyed);
+            return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
         public static GameObject FindWithTag(string tag)
         {
-            return Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy && !g.destroyed);
+            return Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
         }
 
         /// <summary>Calls the named method on every component that has it, as the native side's UnitySendMessage does.</summary>

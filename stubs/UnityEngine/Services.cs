@@ -91,7 +91,7 @@ namespace UnityEngine
         {
             var go = new GameObject((string)node["name"]);
             foreach (JsonNode c in node["components"]?.AsArray() ?? new JsonArray())
-                go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.Name == (string)c && typeof(Component).IsAssignableFrom(t)));
+                go.AddComponent(typeof(Component).Assembly.GetTypes().First(t => t.Name == (string)c && typeof(Component).IsAssignableFrom(t)));
             foreach (JsonNode child in node["children"]?.AsArray() ?? new JsonArray())
                 View(child).transform.SetParent(go.transform, false);
             return go;
