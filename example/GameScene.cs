@@ -297,6 +297,8 @@ public static class GameScene
         shopScript.scrollScript = Add<ScrollSnapRect>("scrollView", shop);
         shopScript.scrollScript.content = Obj("content", shopScript.scrollScript.transform).transform;
         shopScript.container = shopScript.scrollScript.content;
+        Btn("nextPageBtn", shop, shopScript.scrollScript.NextScreen).onClick.AddListener(shopScript.updateShop);
+        Btn("prevPageBtn", shop, shopScript.scrollScript.PreviousScreen).onClick.AddListener(shopScript.updateShop);
         shopScript.items = new Transform[36];
         for (int page = 0; page < 4; page++)
         {

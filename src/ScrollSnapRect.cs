@@ -25,4 +25,14 @@ public class ScrollSnapRect : MonoBehaviour
         content.localPosition = _pagePositions[page];
         _currentPage = page;
     }
+
+    public void NextScreen()
+    {
+        SetPage(_currentPage + 1);
+    }
+
+    public void PreviousScreen()
+    {
+        SetPage(_currentPage - 1);
+    }
 }

@@ -170,17 +170,17 @@ public class GameTests
     public void ConeShop_UnlocksARandomConeOfThePageAndEquipsIt()
     {
         Play.Fresh();
-        ES2.Save(100.0, "gem");
+        ES2.Save(250.0, "gem");
         gameManager gm = Play.Load();
         Play.Do("show shopPanel");
-        Assert.Equal("COMMON", Play.Text("tierLabelColored"));
+        Assert.Equal("普通", Play.Text("tierLabelColored"));
         Assert.Equal("100", Play.Text("shopCostLabel"));
         Assert.True(Play.Get<Button>("costBtn").interactable);
         Play.Do("click costBtn", "wait 3");
         List<int> unlocked = ES2.LoadList<int>("unlockedCones");
         int prize = unlocked.Last();
         Assert.InRange(prize, 1, 8);
-        Assert.Equal(0, gm.gem);
+        Assert.Equal(150, gm.gem);
         Assert.Equal(prize, ES2.Load<int>("equippedCone"));
         Transform item = Play.Find("item_" + prize).transform;
         Assert.False(item.GetChild(1).gameObject.activeSelf);
@@ -189,6 +189,12 @@ public class GameTests
         Assert.Equal(0, ES2.Load<int>("equippedCone"));
         Play.Do("click item_9");
         Assert.Equal(0, ES2.Load<int>("equippedCone"));
+        Play.Do("click nextPageBtn");
+        Assert.Equal("稀有", Play.Text("tierLabelColored"));
+        Assert.Equal("150", Play.Text("shopCostLabel"));
+        Play.Do("click costBtn", "wait 3");
+        Assert.InRange(ES2.Load<int>("equippedCone"), 9, 17);
+        Assert.Equal(0, gm.gem);
     }
 
     [Fact]

@@ -61,7 +61,7 @@ public class RuleTests
         Play.Load();
         Assert.False(Play.Find("coneShopAlert").activeSelf);
         Play.Do("show shopPanel");
-        Assert.Equal("EPIC", Play.Text("tierLabel"));
+        Assert.Equal("史诗", Play.Text("tierLabel"));
         Assert.Equal("200", Play.Text("shopCostLabel"));
         Assert.False(Play.Get<Button>("costBtn").interactable);
         ES2.Save(150.0, "gem");
