@@ -283,7 +283,9 @@ public class GameTests
         Assert.Single(Engine.Objects, o => o.name == "ExitPanel(Clone)");
         Play.Do("click cancelBtn");
         Assert.DoesNotContain(Engine.Objects, o => o.name == "ExitPanel(Clone)");
-        Play.Do("key Escape", "click exitBtn");
+        Play.Do("key Escape", "click homeBtn", "wait 1", "key Escape");
+        Assert.Single(Engine.Objects, o => o.name == "ExitPanel(Clone)");
+        Play.Do("click exitBtn");
         Assert.True(Application.quit);
     }
 

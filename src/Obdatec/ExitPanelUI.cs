@@ -29,5 +29,10 @@ namespace Wb.Extend
             isExistExitPanel = false;
             Destroy(gameObject);
         }
+
+        void OnDestroy()
+        {
+            isExistExitPanel = false;
+        }
     }
 }
