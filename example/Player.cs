@@ -30,6 +30,9 @@ public static class Player
             case "hide":
                 Find(args[0], 1).SetActive(words[0] == "show");
                 break;
+            case "send":
+                Find(args[0], 1).SendMessage(args[1], args.Length > 2 ? args[2] : null);
+                break;
             case "click":
                 Button button = Find(args[0], args.Length > 1 ? int.Parse(args[1]) : 1)?.GetComponent<Button>();
                 if (button == null || !button.interactable || !button.gameObject.activeInHierarchy)

@@ -309,7 +309,7 @@ namespace UnityEngine
     public class AsyncOperation
     {
         internal System.Threading.Tasks.Task task;
-        internal System.Collections.IEnumerator Wait() { while (!task.IsCompleted) yield return null; }
+        internal System.Collections.IEnumerator Wait() { ((IAsyncResult)task).AsyncWaitHandle.WaitOne(); yield break; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }

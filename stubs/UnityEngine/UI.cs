@@ -1,7 +1,8 @@
 // Stand-in for Unity's UI, events, video, networking and scene management, with only what the game
 // calls: Image, RawImage, Button, UnityEvent, VideoPlayer, WWW, UnityWebRequest, SceneManager.
 // Written for this project; not Unity's code. Downloads read local paths and file:// URLs at once;
-// other URLs go through HttpClient.
+// other URLs go through HttpClient, and a yield on a download waits for it to end, as the frames
+// here run faster than real time.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,7 +71,7 @@ namespace UnityEngine
     {
         readonly Task<byte[]> task;
         public WWW(string url) { task = Networking.UnityWebRequest.Fetch(url); }
-        public override bool keepWaiting { get { return !task.IsCompleted; } }
+        public override bool keepWaiting { get { ((IAsyncResult)task).AsyncWaitHandle.WaitOne(); return false; } }
         public string error { get { return task.IsFaulted ? task.Exception.InnerException.Message : null; } }
         public byte[] bytes { get { return task.Result; } }
         public Texture2D texture { get { return Texture2D.FromPng(bytes); } }
