@@ -178,7 +178,7 @@ namespace UnityEngine
         /// <summary>Decodes a PNG written by ToPng; other data gives an 8 x 8 blank texture.</summary>
         internal static Texture2D FromPng(byte[] data)
         {
-            if (data == null || data.Length < 33 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return new Texture2D(8, 8);
+            if (data == null || data.Length < 33 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G' || data[24] != 8 || data[25] != 6) return new Texture2D(8, 8);
             var tex = new Texture2D(ReadInt(data, 16), ReadInt(data, 20));
             var packed = new MemoryStream();
             for (int at = 8; at + 8 <= data.Length; at += 12 + ReadInt(data, at))
