@@ -170,10 +170,10 @@ public class CreamDispenser : MonoBehaviour {
         // _currentStrand must already exist here; StartPouring builds it through updateCreamStrand
         // before _isPouring becomes true.
         _currentStrand.Particles.Add(newParticle.GetComponent<CreamParticle>());
-	    // Each tick lowers the landing plane by one thickness per full turn, scaled by the frame's
-	    // turn fraction. For example, 90 deg/s at 60 fps is 1.5 degrees, so the plane drops by
-	    // thickness*1.5/360.
-	    height -= thickness * (rotationSpeed * Time.deltaTime / 360);
+	    // Each tick lowers the landing plane by one thickness per full turn, scaled by the turn
+	    // fraction of one 0.02 s tick. For example, 90 deg/s is 1.8 degrees a tick, so the plane
+	    // drops by thickness*1.8/360.
+	    height -= thickness * (rotationSpeed * 0.02f / 360);
     }
     /// <summary>
     /// Moves t around the dispenser's vertical axis while keeping t's own height, and snaps its
@@ -226,7 +226,9 @@ public class CreamDispenser : MonoBehaviour {
         curFlavorMat.SetColor("_Color2", color2);
 
         // The strand is rebuilt after every flavor change. The per-strand skin list in
-        // CreamRenderer depends on skins and strands being added in the same order.
+        // CreamRenderer depends on skins and strands being added in the same order. A change
+        // while pouring joins the new strand to the previous one.
+        _attachStrand = _isPouring;
         CreateCreamStrand();
 
         // Active taps
@@ -351,8 +353,7 @@ public class CreamDispenser : MonoBehaviour {
         _currentStrand = new CreamStrand();
         strands.Add(_currentStrand);
         
-        // _attachStrand is never set to true here, so this joining branch runs only if something
-        // else sets it.
+        // _attachStrand is set by updateCreamStrand when the flavor changes while pouring.
         if (attachFlavours && _attachStrand && previousStrand != null) {
             if (previousStrand.Particles.Count > 0) {
                 var crv = previousStrand.Particles;

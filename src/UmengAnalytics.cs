@@ -9,11 +9,11 @@ using Obdatec;
 public class UmengAnalytics: MonoBehaviour
 {
     /// <summary>
-    /// These start as local time but are later set from UtcNow, so a duration read before
-    /// LevelEnter mixes the two clocks.
+    /// Both are UTC, as LevelEnter and TimeOff set them; a duration read before LevelEnter counts
+    /// from this object's creation.
     /// </summary>
-    DateTime dt1 = DateTime.Now;
-    DateTime dt2 = DateTime.Now;
+    DateTime dt1 = DateTime.UtcNow;
+    DateTime dt2 = DateTime.UtcNow;
     public static UmengAnalytics instance;
 
     void Awake()
@@ -21,6 +21,10 @@ public class UmengAnalytics: MonoBehaviour
         if(instance == null)
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
         DontDestroyOnLoad(gameObject);
     }

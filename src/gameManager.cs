@@ -790,11 +790,14 @@ public class gameManager : MonoBehaviour
             MeshRenderer[] _flavorMeshRenderers = _iceCreamIns.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer renderer in _flavorMeshRenderers)
             {
+                // Colours are matched as they were before recolouring, as in loadData, so a
+                // renderer already recoloured to a new flavour is not recoloured again.
+                Material _sourceMat = new Material(renderer.material);
                 for (int i = 0; i < _proceduralFlavor.Length; ++i)
                 {
                     if (!renderer.material.HasProperty("_Color1"))
                     {
-                        if (ColorUtility.ToHtmlStringRGBA(renderer.material.color) == ColorUtility.ToHtmlStringRGBA(dispenerScript._flavorConfig.flavorData[_flavorIds[i]].creamColor))
+                        if (ColorUtility.ToHtmlStringRGBA(_sourceMat.color) == ColorUtility.ToHtmlStringRGBA(dispenerScript._flavorConfig.flavorData[_flavorIds[i]].creamColor))
                         {
                             renderer.material.color = dispenerScript._flavorConfig.flavorData[_proceduralFlavor[i]].creamColor;
                             renderer.material.color = dispenerScript._flavorConfig.flavorData[_proceduralFlavor[i]].creamColor;
@@ -802,12 +805,13 @@ public class gameManager : MonoBehaviour
                     }
                     else
                     {
-                        if (ColorUtility.ToHtmlStringRGBA(renderer.material.GetColor("_Color1")) == ColorUtility.ToHtmlStringRGBA(dispenerScript._flavorConfig.flavorData[_flavorIds[i]].creamColor))
+                        if (ColorUtility.ToHtmlStringRGBA(_sourceMat.GetColor("_Color1")) == ColorUtility.ToHtmlStringRGBA(dispenerScript._flavorConfig.flavorData[_flavorIds[i]].creamColor))
                             renderer.material.SetColor("_Color1", dispenerScript._flavorConfig.flavorData[_proceduralFlavor[i]].creamColor);
-                        if (ColorUtility.ToHtmlStringRGBA(renderer.material.GetColor("_Color2")) == ColorUtility.ToHtmlStringRGBA(dispenerScript._flavorConfig.flavorData[_flavorIds[i]].creamColor))
+                        if (ColorUtility.ToHtmlStringRGBA(_sourceMat.GetColor("_Color2")) == ColorUtility.ToHtmlStringRGBA(dispenerScript._flavorConfig.flavorData[_flavorIds[i]].creamColor))
                             renderer.material.SetColor("_Color2", dispenerScript._flavorConfig.flavorData[_proceduralFlavor[i]].creamColor);
                     }
                 }   
+                Destroy(_sourceMat);
             }
         }
         yield return new WaitForSeconds(1);

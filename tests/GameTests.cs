@@ -68,6 +68,7 @@ public class GameTests
         Assert.True(d.armRadius < 0.81f);
         Assert.True(gm.curTargets[0] > 90 && gm.curTargets[1] > 5);
         Assert.True(gm.levelProgressBar.fillAmount > 0.3f);
+        Assert.Equal(2 - d.thickness * (d.dispenserRotations + d.coveredAngle / 360), d.height, 2);
         Assert.True(Play.Find("star_0").transform.GetChild(0).gameObject.activeSelf);
         Assert.Contains("light", HapticFeedback.given);
         Transform strand = d.transform.GetChild(d.transform.childCount - 1);
@@ -233,7 +234,7 @@ public class GameTests
         ES2.Save(1, "galleryData_0?tag=decorationID");
         ES2.Save(5, "galleryData_0?tag=coneID");
         ES2.Save(true, "galleryData_0?tag=procedural");
-        ES2.Save(3, "galleryData_0?tag=color1");
+        ES2.Save(5, "galleryData_0?tag=color1");
         ES2.Save(4, "galleryData_0?tag=color2");
         ES2.Save(1, "galleryData_0?tag=color3");
         ES2.SaveImage(new Texture2D(1024, 1024), "galleryImg_0.png");
@@ -245,7 +246,8 @@ public class GameTests
         Assert.True(Play.Shown("cone_5"));
         Assert.True(Play.Shown("decoration_1(Clone)"));
         Transform shown = Engine.Objects.Last(o => o.name == "iceCream_2(Clone)").transform;
-        Assert.Equal(gm.dispenerScript._flavorConfig.flavorData[3].creamColor, shown.GetChild(0).GetComponent<MeshRenderer>().material.color);
+        Assert.Equal(gm.dispenerScript._flavorConfig.flavorData[5].creamColor, shown.GetChild(0).GetComponent<MeshRenderer>().material.color);
+        Assert.Equal(gm.dispenerScript._flavorConfig.flavorData[5].creamColor, shown.GetChild(3).GetComponent<MeshRenderer>().material.GetColor("_Color1"));
         Assert.Equal(gm.dispenerScript._flavorConfig.flavorData[1].creamColor, shown.GetChild(2).GetComponent<MeshRenderer>().material.color);
     }
 

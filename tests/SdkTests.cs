@@ -22,6 +22,11 @@ public class SdkTests
         Assert.Equal(1, AudioListener.volume);
         ADManager.Instance.VideoCallBack("gold_mfzs#true");
         Assert.Single(results);
+        Application.platform = RuntimePlatform.WindowsPlayer;
+        ADManager.Instance.OpenAd("banner");
+        ADManager.Instance.OpenAd("gold_mfzs", results.Add);
+        ADManager.Instance.VideoCallBack("gold_mfzs#false");
+        Assert.Equal(new[] { true, false }, results);
     }
 
     [Fact]

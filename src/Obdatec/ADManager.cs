@@ -44,11 +44,12 @@ namespace Obdatec
         public void OpenAd(string adName, System.Action<bool> callBackFun = null)
         {
             Debug.Log("ADManger OpenAd : " + adName);
-            // On a Windows player the callback is only stored; nothing is shown and no result
+            // On a Windows player a given callback is only stored; nothing is shown and no result
             // arrives unless VideoCallBack is called.
             if (Application.platform == RuntimePlatform.WindowsPlayer)
             {
-                AddCallBackFun(adName, callBackFun);
+                if (callBackFun != null)
+                    AddCallBackFun(adName, callBackFun);
                 return;
             }
             if (!IsAdReady(adName))
