@@ -77,10 +77,10 @@ public static class GameScene
         Obj("vallavia").AddComponent<vallavia>();
         Obj("UmengAnalytics").AddComponent<UmengAnalytics>();
         Obj("haptics").AddComponent<iOSHapticController>();
-        Add<SoundManager_IXBEDOR>("SoundManager").sounds_IXBEDOR = new[]
+        Add<SoundManager>("SoundManager").sounds = new[]
         {
-            new Sound_IXBEDOR { name = "BGM", clip = new AudioClip { name = "bgm" }, volume = 0.5f, pitch = 1, loop = true },
-            new Sound_IXBEDOR { name = "MakeIceCream", clip = new AudioClip { name = "pour" }, volume = 1, pitch = 1, loop = true },
+            new Sound { name = "BGM", clip = new AudioClip { name = "bgm" }, volume = 0.5f, pitch = 1, loop = true },
+            new Sound { name = "MakeIceCream", clip = new AudioClip { name = "pour" }, volume = 1, pitch = 1, loop = true },
         };
 
         gameManager gm = Add<gameManager>("manager");

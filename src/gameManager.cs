@@ -411,13 +411,13 @@ public class gameManager : MonoBehaviour
     }
     public void startPouring(int i)
     {
-        SoundManager_IXBEDOR._soundManager.play("MakeIceCream");
+        SoundManager._soundManager.play("MakeIceCream");
         doPourHaptic = true;
         dispenerScript.StartPouring(i);
     }
     public void stopPouring(int i)
     {
-        SoundManager_IXBEDOR._soundManager.stop("MakeIceCream");
+        SoundManager._soundManager.stop("MakeIceCream");
         doPourHaptic = false;
         dispenerScript.StopPouring(i);
     }

@@ -1,13 +1,15 @@
 using System;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 /// <summary>
 /// Singleton that owns one AudioSource per configured sound and keeps playing across scene loads.
 /// </summary>
-public class SoundManager_IXBEDOR : MonoBehaviour {   
-    public Sound_IXBEDOR[] sounds_IXBEDOR;
+public class SoundManager : MonoBehaviour {   
+    [FormerlySerializedAs("sounds_IXBEDOR")]
+    public Sound[] sounds;
 
-    public static SoundManager_IXBEDOR _soundManager;
+    public static SoundManager _soundManager;
      
     void Awake(){
         // The first instance wins; later copies destroy their own object, yet the loop below still
@@ -22,7 +24,7 @@ public class SoundManager_IXBEDOR : MonoBehaviour {
 
         // Each sound gets its own AudioSource so several clips can play at once with separate
         // volume, pitch and loop.
-        foreach(Sound_IXBEDOR s in sounds_IXBEDOR){
+        foreach(Sound s in sounds){
             s.source = gameObject.AddComponent<AudioSource>();
             s.source.clip = s.clip;
             s.source.volume = s.volume;
@@ -39,14 +41,14 @@ public class SoundManager_IXBEDOR : MonoBehaviour {
         Debug.Log("11111111play" + name);     
         // Array.Find returns null when no sound has this name, so the Play call below throws for
         // an unknown name.
-        Sound_IXBEDOR s = Array.Find(sounds_IXBEDOR, (delegate (Sound_IXBEDOR sound_IXBEDOR)
-        {return sound_IXBEDOR.name == name;}));
+        Sound s = Array.Find(sounds, (delegate (Sound sound)
+        {return sound.name == name;}));
         s.source.Play();
     }
 
     public void stop(string name){
-        Sound_IXBEDOR s = Array.Find(sounds_IXBEDOR, (delegate (Sound_IXBEDOR sound_IXBEDOR)
-        {return sound_IXBEDOR.name == name;}));
+        Sound s = Array.Find(sounds, (delegate (Sound sound)
+        {return sound.name == name;}));
         s.source.Stop();
     }
 

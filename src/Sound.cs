@@ -5,7 +5,7 @@ using UnityEngine;
 /// Serializable, so arrays of these can be edited in the inspector.
 /// </summary>
 [System.Serializable]
-public class Sound_IXBEDOR
+public class Sound
 {
     public string name;
     public AudioClip clip;
