@@ -43,7 +43,7 @@ public class vallavia : MonoBehaviour
     public void showInterstitial() {
     }
 
-    void CallBack1(bool isTrue){
+    void DecorationCallBack(bool isTrue){
         Debug.Log("isTrue" + isTrue);
         // Rewards only when the ad reports true.
         if (!isTrue)
@@ -55,7 +55,7 @@ public class vallavia : MonoBehaviour
         gameManagerScript.StartCoroutine(gameManagerScript.decorateIceCream());
     }
 
-    void CallBack2(bool isTrue){
+    void MysteryBoxCallBack(bool isTrue){
         Debug.Log("isTrue" + isTrue);
         if (!isTrue)
         {
@@ -66,7 +66,7 @@ public class vallavia : MonoBehaviour
         gameManagerScript.playMysteryBoxAnimation();
     }
 
-    void CallBack3(bool isTrue){
+    void GemsCallBack(bool isTrue){
         Debug.Log("isTrue" + isTrue);
         if (!isTrue)
         {
@@ -81,26 +81,26 @@ public class vallavia : MonoBehaviour
     /// Maps each reward key to an ad placement and its callback. An unknown key only records
     /// rewardedVideoFor and opens nothing.
     /// </summary>
-    public void showRewardedVideo(string param1)
+    public void showRewardedVideo(string reward)
     {
         Debug.Log("rewardedVideoFor");
-        rewardedVideoFor = param1;
-        if (param1 == "decoration")
+        rewardedVideoFor = reward;
+        if (reward == "decoration")
         {
             Debug.Log("decoration");
-            MonoSingleton<ADManager, ADBase>.Instance.OpenAd("gold_mfzs", CallBack1);
+            MonoSingleton<ADManager, ADBase>.Instance.OpenAd("gold_mfzs", DecorationCallBack);
             return;
         }
-        else if (param1 == "mysteryBox")
+        else if (reward == "mysteryBox")
         {
             Debug.Log("mysteryBox");
-            MonoSingleton<ADManager, ADBase>.Instance.OpenAd("double_mfzs", CallBack2);
+            MonoSingleton<ADManager, ADBase>.Instance.OpenAd("double_mfzs", MysteryBoxCallBack);
             return;
         }
-        else if (param1 == "gems")
+        else if (reward == "gems")
         {
             Debug.Log("gems");
-            MonoSingleton<ADManager, ADBase>.Instance.OpenAd("home_mfzs", CallBack3);
+            MonoSingleton<ADManager, ADBase>.Instance.OpenAd("home_mfzs", GemsCallBack);
             return;
         }
     }
