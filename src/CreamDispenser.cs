@@ -342,7 +342,7 @@ public class CreamDispenser : MonoBehaviour {
         GameObject go = Instantiate(creamStrandPrefab, comp.position, Quaternion.identity, comp);
         // Strands are put on layer 8. Any camera or physics setup that relies on this layer has to
         // match.
-        go.gameObject.layer = 8;
+        go.layer = 8;
         // Add it to the Renderer
         CreamSkin skin = go.GetComponent<CreamSkin>();
         skin.GetComponent<MeshRenderer>().material = curFlavorMat;
@@ -356,8 +356,7 @@ public class CreamDispenser : MonoBehaviour {
         // _attachStrand is set by updateCreamStrand when the flavor changes while pouring.
         if (attachFlavours && _attachStrand && previousStrand != null) {
             if (previousStrand.Particles.Count > 0) {
-                var crv = previousStrand.Particles;
-                CreamParticle lastParticle = crv.Last();
+                CreamParticle lastParticle = previousStrand.Particles.Last();
                 // The last particle of the previous strand is copied so the new strand starts
                 // where the old one ended, leaving no visible gap.
                 CreamParticle newComp = Instantiate(lastParticle.gameObject, lastParticle.transform.position, Quaternion.identity).GetComponent<CreamParticle>();

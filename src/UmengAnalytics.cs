@@ -44,8 +44,7 @@ public class UmengAnalytics: MonoBehaviour
      */
     public void LevelEnter(int level)
     {
-        // The + binds before ??, so the ?? never applies and the label is always the level text.
-        TjManager.Instance.TJCustomEvent("L_"+level, "关卡"+level ?? "");
+        TjManager.Instance.TJCustomEvent("L_"+level, "关卡"+level);
         TjManager.Instance.StartLevel("L_"+level);
         // Status "0" and duration "0" are sent at level start; status "1" later closes the
         // duration.

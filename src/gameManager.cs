@@ -749,7 +749,7 @@ public class gameManager : MonoBehaviour
     }
     Sprite getTargetSprite()
     {
-        int _resolution = 1024; ;
+        int _resolution = 1024;
         RenderTexture _renderTxr = new RenderTexture(_resolution, _resolution, 1);
         targetCam.targetTexture = _renderTxr;
         Texture2D _screenShotOut = new Texture2D(_resolution, _resolution, TextureFormat.RGBA32, false);

@@ -125,7 +125,7 @@ public class shopManager : MonoBehaviour
         int page = scrollScript._currentPage;
         // get id
         System.Random rnd = new System.Random();
-        List<int> sortedList = lockedCones.ToArray().ToList().OrderBy(x => rnd.Next()).ToList();
+        List<int> sortedList = lockedCones.OrderBy(x => rnd.Next()).ToList();
         int prize = sortedList[sortedList.Count - 1];
         // save
         List<int> purchasedList = ES2.Exists("unlockedCones") ? ES2.LoadList<int>("unlockedCones") : new List<int>();

@@ -16,7 +16,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = Application.platform == RuntimePlatform.Android ? new ADAndroid() : (ADBase)new ADPc();
+                mInterface = Application.platform == RuntimePlatform.Android ? new ADAndroid() : new ADPc();
             }
         }
 

@@ -18,7 +18,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = Application.platform == RuntimePlatform.Android ? new CoreAndroid() : (CoreBase)new CorePc();
+                mInterface = Application.platform == RuntimePlatform.Android ? new CoreAndroid() : new CorePc();
             }
         }
         /// <summary>

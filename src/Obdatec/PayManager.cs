@@ -11,7 +11,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = Application.platform == RuntimePlatform.Android ? new PayAndroid() : (PayBase)new PayPc();
+                mInterface = Application.platform == RuntimePlatform.Android ? new PayAndroid() : new PayPc();
             }
         }
 

@@ -11,7 +11,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = Application.platform == RuntimePlatform.Android ? new TjAndroid() : (TjBase)new TjPc();
+                mInterface = Application.platform == RuntimePlatform.Android ? new TjAndroid() : new TjPc();
             }
         }
 

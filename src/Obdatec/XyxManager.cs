@@ -12,7 +12,7 @@ namespace Obdatec
         {
             if (mInterface == null)
             {
-                mInterface = Application.platform == RuntimePlatform.Android ? new XyxAndroid() : (XyxBase)new XyxPc();
+                mInterface = Application.platform == RuntimePlatform.Android ? new XyxAndroid() : new XyxPc();
             }
         }
 
