@@ -286,15 +286,15 @@ public class CreamDispenser : MonoBehaviour {
     /// </summary>
     public void StopPouring(int i) {
 
-        int flF = 0;
+        int timesActive = 0;
         foreach (var item in activeFlavorID)
         {
             if (item == i)
-                flF++;
+                timesActive++;
         }
-        if (flF>0)
+        if (timesActive>0)
         {
-            if (flF < 2)
+            if (timesActive < 2)
             {
                 if (i == activeFlavorID[0])
                     activeFlavorID.RemoveAt(0);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Drives input for a creamd dispenser.
+/// Drives input for a cream dispenser.
 /// </summary>
 public class CreamDispenserInput : MonoBehaviour
 {

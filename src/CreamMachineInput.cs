@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Drives input for a creamd machine.
+/// Drives input for a cream machine.
 /// </summary>
 public class CreamMachineInput : MonoBehaviour
 {
