@@ -1,4 +1,4 @@
-// One test for each of the game's jobs, played as the player or the native side would.
+// One test for each thing the game does, played as the player or the native side would.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

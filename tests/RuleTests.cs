@@ -1,4 +1,4 @@
-// The rules, branches and error paths that the game's jobs rest on.
+// The rules, branches and error paths that the game rests on.
 using System.Collections.Generic;
 using System.Linq;
 using Obdatec;

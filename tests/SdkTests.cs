@@ -1,4 +1,4 @@
-// One test for each public job of the SDK layer, called as the game and the native side call it, then
+// One test for each public service of the SDK layer, called as the game and the native side call it, then
 // the rules its calls rest on.
 using System;
 using System.Collections.Generic;
