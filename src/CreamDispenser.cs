@@ -118,7 +118,7 @@ public class CreamDispenser : MonoBehaviour {
         strands = new List<CreamStrand>();
         // generateCream runs every 0.02 seconds whether or not the tap is pouring. It returns at
         // once unless a pour is active, so the emission rate is set by this interval.
-        InvokeRepeating("generateCream", 0.02f, 0.02f);
+        InvokeRepeating("generateCream", generateInterval, generateInterval);
     }
 
     // Update is called once per frame
@@ -139,6 +139,8 @@ public class CreamDispenser : MonoBehaviour {
     }
 
     int doubleXpFlag = 0;
+    // Seconds between two generateCream ticks, which the landing plane's drop per tick is scaled by.
+    const float generateInterval = 0.02f;
 
     void generateCream() {
         if(!_isPouring)
@@ -173,7 +175,7 @@ public class CreamDispenser : MonoBehaviour {
 	    // Each tick lowers the landing plane by one thickness per full turn, scaled by the turn
 	    // fraction of one 0.02 s tick. For example, 90 deg/s is 1.8 degrees a tick, so the plane
 	    // drops by thickness*1.8/360.
-	    height -= thickness * (rotationSpeed * 0.02f / 360);
+	    height -= thickness * (rotationSpeed * generateInterval / 360);
     }
     /// <summary>
     /// Moves t around the dispenser's vertical axis while keeping t's own height, and snaps its
